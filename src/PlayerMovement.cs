@@ -70,7 +70,7 @@ public class PlayerMovement : MonoBehaviour
 
     void Movement() {
         // A left click sets a walk destination at the ray hit; clicks over nothing are ignored.
-        if (Input.GetMouseButtonDown(0)) {
+        if (Input.GetMouseButtonDown(0) && !dontMoveYet) {
             RaycastHit hit;
 
             if (Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit)) {
