@@ -220,7 +220,8 @@ public static class Engine
         Send("FixedUpdate");
         foreach (var agent in Live<AI.NavMeshAgent>()) agent.Move();
         // OnTriggerEnter goes to both when two boxes start to overlap.
-        var now = (from a in Live<Collider>() from b in Live<Collider>()
+        var colliders = Live<Collider>();
+        var now = (from a in colliders from b in colliders
                    where a != b && Physics.Over(a.transform.position, b.transform.position, a.size + b.size) select (a, b)).ToHashSet();
         foreach (var (a, b) in now.Except(touching)) Send(a.gameObject, "OnTriggerEnter", b);
         touching = now;
