@@ -1,4 +1,4 @@
-// The host: builds the scene as scene 0 and steps frames on commands from standard input (see README).
+// The host: builds scene 0 and steps frames on commands from standard input (see README).
 using System;
 using System.IO;
 using System.Linq;
@@ -15,7 +15,7 @@ public static class Program
 
     public static void Boot() {
         Application.quit = false;
-        Time.time = 0;
+        Time.time = Time.fixedTime = 0;
         SceneManager.scenes = new() { Build };
         Engine.Load(0);
     }
@@ -50,9 +50,8 @@ public static class Program
         var cam = new Camera();
         Make("Camera", cam).tag = "MainCamera";
         ground.tag = "Ground";
-        (deadCanvas = Make("DeadCanvas")).SetActive(false);
-        var winCanvas = Make("WinCanvas");
-        winCanvas.SetActive(false);
+        GameObject winCanvas = Make("WinCanvas");
+        (deadCanvas = Make("DeadCanvas")).activeSelf = winCanvas.activeSelf = false;
         var small = new Vector3(0.2f, 0, 0.2f);
         var enemyBullet = new GameObject("EnemyBullet", new BulletMovement { type = 2, speed = 4, infTarget = Make("EnemyBulletTarget").transform }, new Collider { size = small }) { tag = "EnemyBullet" };
         var bullet = new GameObject("Bullet", new BulletMovement { type = 1, speed = 10, infTarget = Make("BulletTarget").transform }, new Collider { size = small }) { tag = "Bullet" };

@@ -61,7 +61,7 @@ public class PlayerMovement : MonoBehaviour
     void Awake() {
         rb = GetComponent<Rigidbody>();
     }
-    void FixedUpdate()
+    void LateUpdate()
     {
         if (canMove) {
             Movement();

@@ -36,9 +36,8 @@ public static class Random
     public static int Range(int min, int max) => System.Random.Shared.Next(min, max);
 }
 
-public static class Time { public static float deltaTime = 0.02f, time; }
+public static class Time { public static float deltaTime = 0.02f, time, fixedTime; }
 
-// down: the keys and buttons pressed this frame.
 public static class Input
 {
     public static Vector3 mousePosition;
@@ -60,7 +59,7 @@ public static class Cursor
     public static void SetCursor(Texture2D t, Vector2 spot, CursorMode mode) => (texture, hotspot) = (t, spot);
 }
 
-public class WaitForSeconds { public float seconds; public WaitForSeconds(float seconds) => this.seconds = seconds; }
+public record WaitForSeconds(float seconds);
 
 public class GameObject
 {
@@ -217,7 +216,7 @@ public static class Engine
             b.started = true;
             Call(b, "Start");
         }
-        Send("FixedUpdate");
+        for (; Time.fixedTime + .02f <= Time.time; Time.fixedTime += .02f) Send("FixedUpdate");
         foreach (var agent in Live<AI.NavMeshAgent>()) agent.Move();
         // OnTriggerEnter goes to both when two boxes start to overlap.
         var colliders = Live<Collider>();
@@ -227,6 +226,7 @@ public static class Engine
         touching = now;
         Send("Update");
         foreach (var t in timers.ToList()) if (t.at <= Time.time && timers.Remove(t) && objects.Contains(t.owner.gameObject)) Run(t.owner, t.routine);
+        Send("LateUpdate");
         foreach (var g in destroyed) Remove(g);
         destroyed.Clear();
         if (SceneManager.next >= 0) Load(SceneManager.next);

@@ -21,7 +21,7 @@ public class GameTests
     static void StillEnemies() => spawner.enemyPrefab.GetComponent<NavMeshAgent>().speed = 0;
     static Vector3[] Points(int level) => spawner.transform.GetChild(level - 1).children.SelectMany(g => g.children).Select(p => p.position).ToArray();
 
-    public GameTests() => Program.Boot();
+    public GameTests() { Time.deltaTime = 0.02f; Program.Boot(); }
 
     // The example's last status line after these commands.
     static string Run(string commands) {
@@ -67,7 +67,10 @@ public class GameTests
     }
 
     [Fact]
-    public void LeftClickWalks() => Assert.Contains("Player=(5.00, 0.00, 5.00)", Run("left 5 5\nwait 4\n"));
+    public void LeftClickWalks() {
+        Time.deltaTime = 0.01f; // the click's frame runs no fixed step
+        Assert.Contains("Player=(5.00, 0.00, 5.00)", Run("left 5 5\nwait 4\n"));
+    }
 
     [Fact]
     public void ClicksOverNothingOrThePlayerAreIgnored() =>
