@@ -54,9 +54,8 @@ public class Texture2D { }
 
 public static class Cursor
 {
-    public static Texture2D texture;
     public static Vector2 hotspot;
-    public static void SetCursor(Texture2D t, Vector2 spot, CursorMode mode) => (texture, hotspot) = (t, spot);
+    public static void SetCursor(Texture2D t, Vector2 spot, CursorMode mode) => hotspot = spot;
 }
 
 public record WaitForSeconds(float seconds);
